@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
 using System.IO.Compression;
-using Microsoft.Xna.Framework.Storage;
 
 namespace Game
 {

@@ -10,6 +10,7 @@ namespace Game
         {
             using (Game1 game = new Game1())
             {
+                game.Components.Add(new Stubs.VirtualGamePad(game));
                 game.Run();
             }
         }

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Stubs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs a Game1 the way Program.Main joins it (with the stand-in controller) and steps a test
+    /// script through its Update loop: each value the script yields is a number of frames to wait,
+    /// 60 frames a second of game time.
+    /// </summary>
+    public class GameHarness : DrawableGameComponent
+    {
+        public const int Second = 60;
+
+        public Game1 Game1 { get; private set; }
+        public VirtualGamePad Pad { get; private set; }
+        public bool Finished { get; private set; }
+        Color[] screen;
+        bool capture;
+        int wait, frames;
+        IEnumerator<int> steps;
+        Exception failure;
+
+        GameHarness(Game1 game, VirtualGamePad pad)
+            : base(game)
+        {
+            Game1 = game;
+            Pad = pad;
+        }
+
+        /// <summary>
+        /// Plays the script in a new game with its save folder in saveFolder; returns whether the
+        /// script ran to its end before the game exited.
+        /// </summary>
+        public static bool Play(Func<GameHarness, IEnumerable<int>> script, string saveFolder = null, bool trial = true)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", saveFolder ?? NewFolder());
+            Guide.IsTrialMode = trial;
+            using (Game1 game = new Game1())
+            {
+                VirtualGamePad pad = new VirtualGamePad(game);
+                game.Components.Add(pad);
+                GameHarness harness = new GameHarness(game, pad);
+                harness.steps = script(harness).GetEnumerator();
+                game.Components.Add(harness);
+                game.Run();
+                if (harness.failure != null)
+                {
+                    throw new Exception("The script failed", harness.failure);
+                }
+                return harness.Finished;
+            }
+        }
+
+        public static void Run(Func<GameHarness, IEnumerable<int>> script, string saveFolder = null, bool trial = true)
+        {
+            Assert.True(Play(script, saveFolder, trial), "the game exited before the script ended");
+        }
+
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            frames++;
+            if (wait > 0)
+            {
+                wait--;
+                return;
+            }
+            try
+            {
+                Assert.True(frames < 120 * Second, "the script took too long");
+                if (steps.MoveNext())
+                {
+                    wait = steps.Current - 1;
+                }
+                else
+                {
+                    Finished = true;
+                    Game.Exit();
+                }
+            }
+            catch (Exception e)
+            {
+                failure = e;
+                Game.Exit();
+            }
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            if (capture)
+            {
+                screen = new Color[GraphicsDevice.PresentationParameters.BackBufferWidth * GraphicsDevice.PresentationParameters.BackBufferHeight];
+                GraphicsDevice.GetBackBufferData(screen);
+                capture = false;
+            }
+        }
+
+        /// <summary>
+        /// Asks for the next drawn frame; Screen holds it once the script has waited for it.
+        /// </summary>
+        public IEnumerable<int> Capture()
+        {
+            screen = null;
+            capture = true;
+            while (screen == null)
+            {
+                yield return 1;
+            }
+        }
+
+        public Color Pixel(int x, int y)
+        {
+            return screen[y * GraphicsDevice.PresentationParameters.BackBufferWidth + x];
+        }
+
+        /// <summary>
+        /// How many pixels of the captured frame have this colour.
+        /// </summary>
+        public int Count(Color color)
+        {
+            return Array.FindAll(screen, c => c == color).Length;
+        }
+
+        /// <summary>
+        /// Holds the button for two frames, then lets it go for two.
+        /// </summary>
+        public IEnumerable<int> Tap(Buttons button)
+        {
+            Pad.Press(button);
+            yield return 2;
+            Pad.Release(button);
+            yield return 2;
+        }
+
+        public IEnumerable<int> Until(Func<bool> condition)
+        {
+            while (!condition())
+            {
+                yield return 1;
+            }
+        }
+
+        /// <summary>
+        /// From the start: A on the title, then the main menu.
+        /// </summary>
+        public IEnumerable<int> ToMenu()
+        {
+            foreach (int frame in Tap(Buttons.A)) yield return frame;
+            foreach (int frame in Until(() => Game1.showMenu && !Game1.gameOpen)) yield return frame;
+        }
+
+        /// <summary>
+        /// From the menu: Start Game, then the countdown until play starts.
+        /// </summary>
+        public IEnumerable<int> ToRound()
+        {
+            Game1.selectedMenu = 1;
+            foreach (int frame in Tap(Buttons.A)) yield return frame;
+            foreach (int frame in Until(() => Game1.IsGameActive)) yield return frame;
+        }
+
+        public T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+    }
+}
