@@ -610,6 +610,10 @@ namespace Game
                             selectedMenu = 1;
                         }
                     }
+                    if (oldPadState.IsButtonDown(Buttons.Y) && padState.IsButtonUp(Buttons.Y))
+                    {
+                        showHelp = true;
+                    }
                     // Enter triggers on press, and A triggers on release. Releasing A matches the
                     // title screen, which waits for A to go up.
                     if (oldKeyState.IsKeyUp(Keys.Enter) && keyState.IsKeyDown(Keys.Enter) ||
@@ -894,6 +898,10 @@ namespace Game
                             saveData = new SaveData();  //create a new saveData
                         }
                      });
+                }
+                else
+                {
+                    saveData = new SaveData();
                 }
               }
         }

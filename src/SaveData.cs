@@ -10,6 +10,7 @@ namespace Game
     {
 
         public int HighScore;
+        [System.Xml.Serialization.XmlIgnore]
         public BackGroundControl BGControl;
         public int musicVolume, soundVolume;
         public bool rumbleOn;

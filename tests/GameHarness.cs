@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -39,32 +41,58 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Plays the script in a new game with its save folder in saveFolder; returns whether the
-        /// script ran to its end before the game exited.
+        /// Plays the script in a new game with its save folder in saveFolder, in a process of its
+        /// own, since MonoGame runs one game a process; returns whether the script ran to its end
+        /// before the game exited.
         /// </summary>
         public static bool Play(Func<GameHarness, IEnumerable<int>> script, string saveFolder = null, bool trial = true)
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", saveFolder ?? NewFolder());
-            Guide.IsTrialMode = trial;
-            using (Game1 game = new Game1())
+            ProcessStartInfo start = new ProcessStartInfo("dotnet");
+            start.ArgumentList.Add(typeof(GameHarness).Assembly.Location);
+            start.ArgumentList.Add(script.Method.DeclaringType.FullName);
+            start.ArgumentList.Add(script.Method.Name);
+            start.ArgumentList.Add(trial ? "trial" : "full");
+            start.Environment["XDG_DATA_HOME"] = saveFolder ?? NewFolder();
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process game = Process.Start(start))
             {
-                VirtualGamePad pad = new VirtualGamePad(game);
-                game.Components.Add(pad);
-                GameHarness harness = new GameHarness(game, pad);
-                harness.steps = script(harness).GetEnumerator();
-                game.Components.Add(harness);
-                game.Run();
-                if (harness.failure != null)
-                {
-                    throw new Exception("The script failed", harness.failure);
-                }
-                return harness.Finished;
+                Task<string> errors = game.StandardError.ReadToEndAsync();
+                string output = game.StandardOutput.ReadToEnd();
+                game.WaitForExit();
+                Assert.True(game.ExitCode == 0 || game.ExitCode == 2, "the game failed:\n" + output + errors.Result);
+                return game.ExitCode == 0;
             }
         }
 
         public static void Run(Func<GameHarness, IEnumerable<int>> script, string saveFolder = null, bool trial = true)
         {
             Assert.True(Play(script, saveFolder, trial), "the game exited before the script ended");
+        }
+
+        /// <summary>
+        /// The game's process: joins the game as Program.Main does and plays the named script.
+        /// </summary>
+        public static int Main(string[] args)
+        {
+            object owner = Activator.CreateInstance(Type.GetType(args[0]));
+            MethodInfo script = owner.GetType().GetMethod(args[1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            Guide.IsTrialMode = args[2] == "trial";
+            using (Game1 game = new Game1())
+            {
+                VirtualGamePad pad = new VirtualGamePad(game);
+                game.Components.Add(pad);
+                GameHarness harness = new GameHarness(game, pad);
+                harness.steps = ((IEnumerable<int>)script.Invoke(owner, new object[] { harness })).GetEnumerator();
+                game.Components.Add(harness);
+                game.Run();
+                if (harness.failure != null)
+                {
+                    Console.Error.WriteLine(harness.failure);
+                    return 1;
+                }
+                return harness.Finished ? 0 : 2;
+            }
         }
 
         public static string NewFolder()
@@ -131,11 +159,50 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// How many pixels of the captured frame have this colour.
+        /// How many pixels of the captured frame, or of an area of it, have this colour.
         /// </summary>
         public int Count(Color color)
         {
-            return Array.FindAll(screen, c => c == color).Length;
+            return Count(color, new Rectangle(0, 0, 800, 600));
+        }
+
+        public int Count(Color color, Rectangle area)
+        {
+            int count = 0;
+            for (int y = area.Top; y < area.Bottom; y++)
+            {
+                for (int x = area.Left; x < area.Right; x++)
+                {
+                    count += Pixel(x, y) == color ? 1 : 0;
+                }
+            }
+            return count;
+        }
+
+        internal Dude Dude
+        {
+            get { return Field<Dude>(Game1, "dude"); }
+        }
+
+        internal DotManager Dots
+        {
+            get { return Field<DotManager>(Game1, "dotManager"); }
+        }
+
+        /// <summary>
+        /// Puts a ball of this value on the collector; the next frame scores it.
+        /// </summary>
+        internal Dot Ball(int value)
+        {
+            List<Texture2D> textures = new List<Texture2D>();
+            foreach (string name in new[] { "1", "2", "3", "4" })
+            {
+                textures.Add(Game1.Content.Load<Texture2D>(name));
+            }
+            Dot dot = new Dot(Dude.DudeRec.Center.ToVector2() - new Vector2(16), value, Game1.Content, textures);
+            dot.Update(new GameTime());
+            Dots.Dots.Add(dot);
+            return dot;
         }
 
         /// <summary>
@@ -145,6 +212,14 @@ namespace Game.Tests
         {
             Pad.Press(button);
             yield return 2;
+            Pad.Release(button);
+            yield return 2;
+        }
+
+        public IEnumerable<int> Hold(Buttons button, int frames)
+        {
+            Pad.Press(button);
+            yield return frames;
             Pad.Release(button);
             yield return 2;
         }

@@ -1,5 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Game.Tests
@@ -9,6 +15,8 @@ namespace Game.Tests
     /// </summary>
     public class JobTests
     {
+        static readonly Rectangle Centre = new Rectangle(300, 200, 200, 200);
+
         [Fact]
         public void StartShowsCreditsThenTitle()
         {
@@ -25,6 +33,231 @@ namespace Game.Tests
             Assert.Equal(new Color(96, 160, 224), h.Pixel(10, 10));
             Assert.True(h.Count(Color.DarkGreen) > 100, "Press A is drawn");
             Assert.True(h.Game1.gameOpen);
+        }
+
+        [Fact]
+        public void TitleAMakesThePadPlayerOneAndOpensTheTrialMenu()
+        {
+            GameHarness.Run(Title);
+        }
+
+        IEnumerable<int> Title(GameHarness h)
+        {
+            yield return 10;
+            Assert.False(h.Game1.playerSelected);
+            Assert.False(h.Game1.showMenu);
+            foreach (int frame in h.ToMenu()) yield return frame;
+            Assert.True(h.Game1.playerSelected);
+            Assert.Equal(PlayerIndex.One, LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One));
+            Assert.False(h.Game1.saveDevicePrompted);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.White, new Rectangle(300, 430, 200, 60)) > 100, "Buy Now is drawn");
+            Assert.True(h.Count(Color.Blue, new Rectangle(300, 110, 200, 60)) > 100, "Start Game is highlighted");
+        }
+
+        [Fact]
+        public void MenuMovesWithinItsItemsAndPicksSettings()
+        {
+            GameHarness.Run(Menu);
+        }
+
+        IEnumerable<int> Menu(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadUp)) yield return frame;
+            Assert.Equal(1, h.Game1.selectedMenu);
+            foreach (int frame in h.Hold(Buttons.DPadDown, 20)) yield return frame;
+            Assert.Equal(2, h.Game1.selectedMenu);
+            for (int i = 0; i < 3; i++)
+            {
+                foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            }
+            Assert.Equal(4, h.Game1.selectedMenu);
+            foreach (int frame in h.Tap(Buttons.DPadUp)) yield return frame;
+            Assert.Equal(3, h.Game1.selectedMenu);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.True(h.Game1.showSettings);
+        }
+
+        [Fact]
+        public void MenuExitQuitsTheGame()
+        {
+            Assert.False(GameHarness.Play(Exit));
+        }
+
+        IEnumerable<int> Exit(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            yield return GameHarness.Second;
+        }
+
+        [Fact]
+        public void RoundCountsDownThenCollectsBanksAndMoves()
+        {
+            GameHarness.Run(Round);
+        }
+
+        IEnumerable<int> Round(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.False(h.Game1.showMenu);
+            yield return 3 * GameHarness.Second;
+            Assert.False(h.Game1.IsGameActive);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.Black, Centre) > 50, "the countdown is drawn");
+            foreach (int frame in h.Until(() => h.Game1.IsGameActive)) yield return frame;
+            yield return 30;
+
+            Dot flying = h.Dots.Dots.First();
+            float distance = Vector2.Distance(flying.DotPosition, h.Dude.DudePosition);
+            yield return 10;
+            Assert.True(Vector2.Distance(flying.DotPosition, h.Dude.DudePosition) < distance, "balls fly at the collector");
+
+            h.Dots.Dots.Clear();
+            Dot blue = h.Ball(5);
+            yield return 1;
+            Assert.DoesNotContain(blue, h.Dots.Dots);
+            Assert.Equal(35, h.Game1.CurrentBucket);
+            Assert.Equal(5, h.Game1.CurrentScore);
+            yield return 1;
+            Assert.True(h.Game1.CurrentSize > 1.0f, "the collector grows with the bar");
+
+            h.Dots.Dots.Clear();
+            h.Ball(-4);
+            yield return 1;
+            Assert.Equal(31, h.Game1.CurrentBucket);
+            Assert.Equal(1, h.Game1.CurrentScore);
+
+            h.Dots.Dots.Clear();
+            h.Ball(9);
+            yield return 1;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.Equal(10, h.Game1.LevelBucket);
+            Assert.Equal(10, h.Game1.AllTimeScore);
+            Assert.Equal(30, h.Game1.CurrentBucket);
+
+            float x = h.Dude.DudePosition.X;
+            foreach (int frame in h.Hold(Buttons.DPadRight, 10)) yield return frame;
+            Assert.True(h.Dude.DudePosition.X > x + 25, "the collector moves");
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.Cyan) + h.Count(Color.DarkBlue) > 100, "the level bar is drawn");
+        }
+
+        [Fact]
+        public void LevelUpShowsTheLevelAndAllowsMoreBalls()
+        {
+            GameHarness.Run(LevelUp);
+        }
+
+        IEnumerable<int> LevelUp(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.ToRound()) yield return frame;
+            yield return GameHarness.Second;
+            Assert.InRange(h.Dots.Dots.Count, 1, 15);
+            h.Game1.LevelBucket = 295;
+            h.Dots.Dots.Clear();
+            h.Ball(9);
+            yield return 1;
+            Assert.Equal(2, h.Game1.level);
+            Assert.True(h.Game1.IsLeveledUp);
+            Assert.False(h.Game1.IsGameActive);
+            Assert.Equal(0, h.Game1.LevelBucket);
+            Assert.Equal(9, h.Game1.AllTimeScore);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.Black, new Rectangle(250, 170, 300, 60)) > 100, "Level 2 is drawn");
+            foreach (int frame in h.Until(() => h.Game1.IsGameActive)) yield return frame;
+            yield return GameHarness.Second;
+            Assert.InRange(h.Dots.Dots.Count, 16, 20);
+        }
+
+        [Fact]
+        public void LosingEveryCollectorEndsTheGameAndStartReturnsToANewGame()
+        {
+            GameHarness.Run(Lives);
+        }
+
+        IEnumerable<int> Deplete(GameHarness h)
+        {
+            h.Dots.Dots.Clear();
+            for (int i = 0; i < 4; i++)
+            {
+                h.Ball(-9);
+            }
+            yield return 1;
+        }
+
+        IEnumerable<int> Lives(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.ToRound()) yield return frame;
+            h.Game1.AllTimeScore = 40;
+            foreach (int frame in Deplete(h)) yield return frame;
+            Assert.Equal(2, h.Dude.Lives);
+            Assert.True(h.Game1.dudeLostLife);
+            Assert.False(h.Game1.IsGameActive);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.Black, new Rectangle(250, 110, 300, 130)) > 100, "Collector Depleted is drawn");
+
+            h.Dude.Lives = 1;
+            foreach (int frame in h.Until(() => h.Game1.IsGameActive)) yield return frame;
+            foreach (int frame in Deplete(h)) yield return frame;
+            Assert.Equal(0, h.Dude.Lives);
+            yield return GameHarness.Second;
+            Assert.False(h.Game1.showMenu);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.Black, new Rectangle(200, 50, 400, 300)) > 500, "All Collectors Depleted is drawn");
+
+            foreach (int frame in h.Tap(Buttons.Start)) yield return frame;
+            Assert.True(h.Game1.showMenu);
+            Assert.True(h.Field<bool>(h.Game1, "isStartGame"));
+            Assert.Equal(1, h.Game1.level);
+            Assert.Equal(0, h.Game1.AllTimeScore);
+            Assert.Equal(3, h.Dude.Lives);
+        }
+
+        [Fact]
+        public void StartPausesToTheMenuAndResumeContinues()
+        {
+            GameHarness.Run(Pause);
+        }
+
+        IEnumerable<int> Pause(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.ToRound()) yield return frame;
+            h.Game1.AllTimeScore = 12;
+            foreach (int frame in h.Tap(Buttons.Start)) yield return frame;
+            Assert.True(h.Game1.showMenu);
+            Assert.False(h.Field<bool>(h.Game1, "isStartGame"));
+            Assert.Equal(1, h.Game1.selectedMenu);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.False(h.Game1.showMenu);
+            Assert.True(h.Game1.IsGameActive);
+            Assert.Equal(12, h.Game1.AllTimeScore);
+        }
+
+        [Fact]
+        public void MusicPlaysInRoundsAtItsVolumeAndMovesToTheNextSong()
+        {
+            GameHarness.Run(Music);
+        }
+
+        IEnumerable<int> Music(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            yield return 5;
+            Assert.Equal(MediaState.Paused, MediaPlayer.State);
+            Assert.Same(h.Game1.musics[0], MediaPlayer.Queue.ActiveSong);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            foreach (int frame in h.Until(() => MediaPlayer.State == MediaState.Playing)) yield return frame;
+            Assert.Equal(0.5f, MediaPlayer.Volume, 3);
+            foreach (int frame in h.Until(() => MediaPlayer.Queue.ActiveSong == h.Game1.musics[1] && MediaPlayer.State == MediaState.Playing)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.Start)) yield return frame;
+            Assert.Equal(MediaState.Paused, MediaPlayer.State);
         }
     }
 }
