@@ -853,7 +853,6 @@ namespace Game
         }
         void Game1_DeviceSelected(object sender, EventArgs e)
         {
-            gameOpen = false;
             showMenu = true;
 
             

@@ -259,5 +259,267 @@ namespace Game.Tests
             foreach (int frame in h.Tap(Buttons.Start)) yield return frame;
             Assert.Equal(MediaState.Paused, MediaPlayer.State);
         }
+
+        [Fact]
+        public void SettingsChangeTheVolumesAndRumble()
+        {
+            GameHarness.Run(SettingsScreen);
+        }
+
+        IEnumerable<int> OpenSettings(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            h.Game1.selectedMenu = 3;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.True(h.Game1.showSettings);
+        }
+
+        IEnumerable<int> SettingsScreen(GameHarness h)
+        {
+            foreach (int frame in OpenSettings(h)) yield return frame;
+            Settings settings = h.Game1.settings;
+            foreach (int frame in h.Hold(Buttons.DPadRight, 10)) yield return frame;
+            Assert.InRange(settings.sfxVolume, 25, 32);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.Equal(100, settings.sfxVolume);
+            foreach (int frame in h.Hold(Buttons.DPadRight, 5)) yield return frame;
+            Assert.Equal(100, settings.sfxVolume);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.Equal(0, settings.sfxVolume);
+            foreach (int frame in h.Hold(Buttons.DPadLeft, 5)) yield return frame;
+            Assert.Equal(0, settings.sfxVolume);
+
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Hold(Buttons.DPadLeft, 10)) yield return frame;
+            Assert.InRange(settings.musicVolume, 38, 45);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.Equal(100, settings.musicVolume);
+
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            Assert.Equal(4, settings.selectedMenu);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.False(settings.RumbleOn);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.Blue, new Rectangle(250, 320, 300, 60)) > 100, "Rumble : Off is highlighted");
+
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+            Assert.False(h.Game1.showSettings);
+            Assert.Equal(1.0f, MediaPlayer.Volume, 3);
+        }
+
+        [Fact]
+        public void RedBallRumblesThePadFor200Milliseconds()
+        {
+            GameHarness.Run(Rumble);
+        }
+
+        IEnumerable<int> Rumble(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.ToRound()) yield return frame;
+            Assert.Equal(0, h.Pad.LowFrequencyRumble);
+            h.Dots.Dots.Clear();
+            h.Ball(-2);
+            yield return 1;
+            Assert.Equal(65535, h.Pad.LowFrequencyRumble);
+            Assert.Equal(65535, h.Pad.HighFrequencyRumble);
+            yield return 9;
+            Assert.Equal(65535, h.Pad.LowFrequencyRumble);
+            yield return 6;
+            Assert.Equal(0, h.Pad.LowFrequencyRumble);
+
+            h.Game1.settings.RumbleOn = false;
+            h.Dots.Dots.Clear();
+            h.Ball(-2);
+            yield return 1;
+            Assert.Equal(0, h.Pad.LowFrequencyRumble);
+        }
+
+        [Fact]
+        public void BackgroundsArePickedLayerByLayerAndDrawnBehindTheRound()
+        {
+            GameHarness.Run(Backgrounds);
+        }
+
+        IEnumerable<int> Backgrounds(GameHarness h)
+        {
+            BackGroundControl background = h.Game1.BGControl;
+            foreach (int frame in OpenSettings(h)) yield return frame;
+            h.Game1.settings.selectedMenu = 3;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.True(h.Game1.settings.isBGControl);
+
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.Equal(2, background.loadedBack);
+            Assert.Same(h.Game1.Content.Load<Texture2D>("BackGrounds/fractle"), background.backTex);
+
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.True(background.isSolidColor);
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.Equal(5, background.loadedBack);
+            Assert.Same(h.Game1.Content.Load<Texture2D>("BackGrounds/solid/Green"), background.backTex);
+
+            background.selectedMenu = 5;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.True(background.isRGB);
+            Assert.True(background.RGBOn);
+            Assert.Equal(1, background.selectedMenu);
+            foreach (int frame in h.Hold(Buttons.DPadLeft, 3)) yield return frame;
+            Assert.Equal(1, background.R);
+            foreach (int frame in h.Hold(Buttons.DPadRight, 60)) yield return frame;
+            Assert.InRange(background.R, 50, 70);
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            background.G = 250;
+            foreach (int frame in h.Hold(Buttons.DPadRight, 10)) yield return frame;
+            Assert.Equal(255, background.G);
+
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+            Assert.False(background.isRGB);
+            Assert.True(background.isSolidColor);
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+            Assert.False(background.isSolidColor);
+            Assert.True(h.Game1.settings.isBGControl);
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+            Assert.False(h.Game1.settings.isBGControl);
+            Assert.True(h.Game1.showSettings);
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+
+            foreach (int frame in h.ToRound()) yield return frame;
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.Equal(new Color(background.R, 255, 1), h.Pixel(100, 300));
+        }
+
+        [Fact]
+        public void FullVersionSavesSettingsAndHighScoreForTheNextGame()
+        {
+            string folder = GameHarness.NewFolder();
+            GameHarness.Run(SaveGame, folder, false);
+            XElement save = XElement.Load(Path.Combine(folder, "plasmamania", "plasmamania_options"));
+            Assert.Equal("9", save.Element("HighScore").Value);
+            Assert.Equal("100", save.Element("soundVolume").Value);
+            Assert.Equal("100", save.Element("musicVolume").Value);
+            Assert.Equal("false", save.Element("rumbleOn").Value);
+            Assert.Equal("2", save.Element("loadedBack").Value);
+            GameHarness.Run(LoadGame, folder, false);
+        }
+
+        IEnumerable<int> SaveGame(GameHarness h)
+        {
+            foreach (int frame in OpenSettings(h)) yield return frame;
+            Assert.True(h.Game1.saveDevicePrompted);
+            Assert.True(Global.SaveDevice.IsReady);
+            Settings settings = h.Game1.settings;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.Equal(2, h.Game1.BGControl.loadedBack);
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.DPadDown)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.False(settings.RumbleOn);
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+
+            foreach (int frame in h.ToRound()) yield return frame;
+            h.Dots.Dots.Clear();
+            h.Ball(9);
+            yield return 1;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.Start)) yield return frame;
+            Assert.True(h.Game1.showMenu);
+        }
+
+        IEnumerable<int> LoadGame(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            yield return 2;
+            Assert.Equal(9, h.Field<int>(h.Game1, "highscore"));
+            Assert.Equal(100, h.Game1.settings.sfxVolume);
+            Assert.Equal(100, h.Game1.settings.musicVolume);
+            Assert.False(h.Game1.settings.RumbleOn);
+            Assert.Same(h.Game1.Content.Load<Texture2D>("BackGrounds/fractle"), h.Game1.BGControl.backTex);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.White, new Rectangle(250, 430, 300, 60)) > 100, "Highscore: 9 is drawn");
+        }
+
+        [Fact]
+        public void TrialBuyNowShowsPurchaseError()
+        {
+            GameHarness.Run(BuyNow);
+        }
+
+        IEnumerable<int> BuyNow(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.Capture()) yield return frame;
+            int buyNow = h.Count(Color.White, new Rectangle(250, 430, 300, 60));
+            h.Game1.selectedMenu = 4;
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.True(h.Field<bool>(h.Game1, "isPurchaseError"));
+            Assert.Equal(3, h.Game1.selectedMenu);
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.White, new Rectangle(250, 430, 300, 60)) > buyNow, "Purchase Error, wider than Buy Now, is drawn");
+        }
+
+        [Fact]
+        public void TrialEndsAfterTheSecondLevelAndSavesNothing()
+        {
+            string folder = GameHarness.NewFolder();
+            GameHarness.Run(TrialOver, folder);
+            Assert.Empty(Directory.GetFileSystemEntries(folder));
+        }
+
+        IEnumerable<int> TrialOver(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.ToRound()) yield return frame;
+            h.Game1.level = 2;
+            h.Game1.LevelBucket = 295;
+            h.Dots.Dots.Clear();
+            h.Ball(9);
+            yield return 1;
+            Assert.True(h.Field<bool>(h.Game1, "<trialIsEnded>k__BackingField"));
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.True(h.Count(Color.Blue, new Rectangle(200, 40, 400, 60)) > 100, "Trial Is Over is drawn");
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            Assert.True(h.Game1.showMenu);
+            Assert.Equal(1, h.Game1.level);
+            Assert.Equal(0, h.Game1.AllTimeScore);
+            Assert.False(h.Field<bool>(h.Game1, "<trialIsEnded>k__BackingField"));
+            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
+            foreach (int frame in h.Tap(Buttons.Start)) yield return frame;
+        }
+
+        [Fact]
+        public void YOnTheMenuShowsWrappedHelpAndBClosesIt()
+        {
+            GameHarness.Run(HelpScreen);
+        }
+
+        IEnumerable<int> HelpScreen(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            foreach (int frame in h.Tap(Buttons.Y)) yield return frame;
+            Assert.True(h.Game1.showHelp);
+            Help help = h.Field<Help>(h.Game1, "help");
+            SpriteFont font = h.Field<SpriteFont>(h.Game1, "helpFont");
+            string[] lines = (h.Field<string>(help, "baseText") + h.Field<string>(help, "line")).Split('\n');
+            Assert.True(lines.Length > 8, "the text is wrapped");
+            Assert.All(lines, line => Assert.True(font.MeasureString(line.TrimEnd()).X <= 720, line));
+            foreach (int frame in h.Capture()) yield return frame;
+            Assert.Equal(Color.Yellow, h.Pixel(5, 5));
+            Assert.True(h.Count(Color.Red, new Rectangle(40, 30, 720, 540)) > 500, "the help text is drawn in its box");
+            foreach (int frame in h.Tap(Buttons.B)) yield return frame;
+            Assert.False(h.Game1.showHelp);
+            Assert.True(h.Game1.showMenu);
+        }
     }
 }
