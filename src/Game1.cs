@@ -610,7 +610,7 @@ namespace Game
                             selectedMenu = 1;
                         }
                     }
-                    if (oldPadState.IsButtonDown(Buttons.Y) && padState.IsButtonUp(Buttons.Y))
+                    if (oldPadState.IsButtonUp(Buttons.Y) && padState.IsButtonDown(Buttons.Y))
                     {
                         showHelp = true;
                     }

@@ -206,22 +206,37 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Holds the button for two frames, then lets it go for two.
+        /// Presses the button and lets it go once the game has read it down for that many frames
+        /// (frames that run late share one reading of the controller); eachFrame runs after every
+        /// frame.
         /// </summary>
-        public IEnumerable<int> Tap(Buttons button)
+        public IEnumerable<int> Hold(Buttons button, int frames, Action eachFrame = null)
         {
             Pad.Press(button);
-            yield return 2;
+            for (int seen = 0; seen < frames; seen += IsDown(button) ? 1 : 0)
+            {
+                yield return 1;
+                eachFrame?.Invoke();
+            }
             Pad.Release(button);
-            yield return 2;
+            while (IsDown(button))
+            {
+                yield return 1;
+            }
         }
 
-        public IEnumerable<int> Hold(Buttons button, int frames)
+        public IEnumerable<int> Tap(Buttons button)
         {
-            Pad.Press(button);
-            yield return frames;
-            Pad.Release(button);
-            yield return 2;
+            return Hold(button, 1);
+        }
+
+        /// <summary>
+        /// Whether the game's Update read the button down in this frame.
+        /// </summary>
+        bool IsDown(Buttons button)
+        {
+            GamePadState padState = (GamePadState)typeof(Game1).GetProperty("padState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game1);
+            return padState.IsButtonDown(button);
         }
 
         public IEnumerable<int> Until(Func<bool> condition)

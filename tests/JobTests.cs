@@ -28,7 +28,7 @@ namespace Game.Tests
             yield return GameHarness.Second;
             foreach (int frame in h.Capture()) yield return frame;
             Assert.Equal(new Color(32, 48, 96), h.Pixel(400, 300));
-            yield return 3 * GameHarness.Second;
+            yield return 4 * GameHarness.Second;
             foreach (int frame in h.Capture()) yield return frame;
             Assert.Equal(new Color(96, 160, 224), h.Pixel(10, 10));
             Assert.True(h.Count(Color.DarkGreen) > 100, "Press A is drawn");
@@ -509,6 +509,7 @@ namespace Game.Tests
             foreach (int frame in h.ToMenu()) yield return frame;
             foreach (int frame in h.Tap(Buttons.Y)) yield return frame;
             Assert.True(h.Game1.showHelp);
+            yield return 1;
             Help help = h.Field<Help>(h.Game1, "help");
             SpriteFont font = h.Field<SpriteFont>(h.Game1, "helpFont");
             string[] lines = (h.Field<string>(help, "baseText") + h.Field<string>(help, "line")).Split('\n');

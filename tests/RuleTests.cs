@@ -46,18 +46,6 @@ namespace Game.Tests
             GameHarness.Run(Banking);
         }
 
-        IEnumerable<int> HoldClear(GameHarness h, Buttons button, int frames)
-        {
-            h.Pad.Press(button);
-            for (int i = 0; i < frames; i++)
-            {
-                h.Dots.Dots.Clear();
-                yield return 1;
-            }
-            h.Pad.Release(button);
-            yield return 2;
-        }
-
         IEnumerable<int> Banking(GameHarness h)
         {
             Game1 game = h.Game1;
@@ -66,34 +54,34 @@ namespace Game.Tests
             h.Dots.Dots.Clear();
             game.CurrentBucket = 25;
             game.CurrentScore = 7;
-            foreach (int frame in HoldClear(h, Buttons.A, 2)) yield return frame;
+            foreach (int frame in h.Hold(Buttons.A, 2, () => h.Dots.Dots.Clear())) yield return frame;
             Assert.Equal(0, game.LevelBucket);
             Assert.Equal(0, game.AllTimeScore);
             Assert.Equal(25, game.CurrentBucket);
 
             game.CurrentBucket = 180;
             game.CurrentScore = -3;
-            foreach (int frame in HoldClear(h, Buttons.X, 1)) yield return frame;
+            foreach (int frame in h.Hold(Buttons.X, 1, () => h.Dots.Dots.Clear())) yield return frame;
             Assert.Equal(0, game.CurrentScore);
             Assert.Equal(3.0f, game.CurrentSize, 3);
             Assert.Equal(96, h.Dude.DudeRec.Width);
 
             game.CurrentScore = 40;
             game.BonusScore = 2;
-            foreach (int frame in HoldClear(h, Buttons.A, 1)) yield return frame;
+            foreach (int frame in h.Hold(Buttons.A, 1, () => h.Dots.Dots.Clear())) yield return frame;
             Assert.Equal(150, game.LevelBucket);
             Assert.Equal(42, game.AllTimeScore);
             Assert.Equal(42, game.LevelScore);
             Assert.Equal(30, game.CurrentBucket);
             Assert.Equal(0, game.CurrentScore);
-            foreach (int frame in HoldClear(h, Buttons.X, 1)) yield return frame;
+            foreach (int frame in h.Hold(Buttons.X, 1, () => h.Dots.Dots.Clear())) yield return frame;
             Assert.Equal(32, h.Dude.DudeRec.Width);
 
-            foreach (int frame in HoldClear(h, Buttons.DPadRight, 120)) yield return frame;
-            foreach (int frame in HoldClear(h, Buttons.DPadUp, 120)) yield return frame;
+            foreach (int frame in h.Hold(Buttons.DPadRight, 120, () => h.Dots.Dots.Clear())) yield return frame;
+            foreach (int frame in h.Hold(Buttons.DPadUp, 120, () => h.Dots.Dots.Clear())) yield return frame;
             Assert.Equal(new Vector2(1050 - 16, 50 + 16), h.Dude.DudePosition);
-            foreach (int frame in HoldClear(h, Buttons.DPadLeft, 220)) yield return frame;
-            foreach (int frame in HoldClear(h, Buttons.DPadDown, 220)) yield return frame;
+            foreach (int frame in h.Hold(Buttons.DPadLeft, 220, () => h.Dots.Dots.Clear())) yield return frame;
+            foreach (int frame in h.Hold(Buttons.DPadDown, 220, () => h.Dots.Dots.Clear())) yield return frame;
             Assert.Equal(new Vector2(50 + 16, 1050 - 16), h.Dude.DudePosition);
         }
 
@@ -172,10 +160,12 @@ namespace Game.Tests
         {
             foreach (int frame in h.ToMenu()) yield return frame;
             h.Game1.level = 3;
+            h.Game1.showMenu = false;
             typeof(Game1).GetProperty("trialIsEnded", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(h.Game1, true);
             foreach (int frame in h.Tap(Buttons.Y)) yield return frame;
             Assert.True(h.Field<bool>(h.Game1, "isPurchaseError"));
             Assert.True(h.Game1.showMenu);
+            Assert.False(h.Game1.showHelp);
             Assert.Equal(1, h.Game1.level);
         }
     }
