@@ -257,6 +257,17 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// From the start: the title, then Settings from the menu.
+        /// </summary>
+        public IEnumerable<int> ToSettings()
+        {
+            foreach (int frame in ToMenu()) yield return frame;
+            Game1.selectedMenu = 3;
+            foreach (int frame in Tap(Buttons.A)) yield return frame;
+            Assert.True(Game1.showSettings);
+        }
+
+        /// <summary>
         /// From the menu: Start Game, then the countdown until play starts.
         /// </summary>
         public IEnumerable<int> ToRound()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -266,17 +267,9 @@ namespace Game.Tests
             GameHarness.Run(SettingsScreen);
         }
 
-        IEnumerable<int> OpenSettings(GameHarness h)
-        {
-            foreach (int frame in h.ToMenu()) yield return frame;
-            h.Game1.selectedMenu = 3;
-            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
-            Assert.True(h.Game1.showSettings);
-        }
-
         IEnumerable<int> SettingsScreen(GameHarness h)
         {
-            foreach (int frame in OpenSettings(h)) yield return frame;
+            foreach (int frame in h.ToSettings()) yield return frame;
             Settings settings = h.Game1.settings;
             foreach (int frame in h.Hold(Buttons.DPadRight, 10)) yield return frame;
             Assert.InRange(settings.sfxVolume, 25, 32);
@@ -307,6 +300,44 @@ namespace Game.Tests
             foreach (int frame in h.Tap(Buttons.B)) yield return frame;
             Assert.False(h.Game1.showSettings);
             Assert.Equal(1.0f, MediaPlayer.Volume, 3);
+        }
+
+        [Fact]
+        public void SoundVolumeSetsHowLoudThePopPlays()
+        {
+            string folder = GameHarness.NewFolder();
+            string heard = Path.Combine(folder, "heard.wav");
+            File.WriteAllText(Path.Combine(folder, "alsoft.conf"), "[wave]\nfile=" + heard + "\n");
+            Environment.SetEnvironmentVariable("ALSOFT_CONF", Path.Combine(folder, "alsoft.conf"));
+            Environment.SetEnvironmentVariable("ALSOFT_DRIVERS", "wave");
+            try
+            {
+                GameHarness.Run(Pop, folder);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ALSOFT_CONF", null);
+                Environment.SetEnvironmentVariable("ALSOFT_DRIVERS", "null");
+            }
+            // OpenAL writes 32-bit float samples; Pop.wav peaks at 0.705 and the songs at 0.3.
+            byte[] wave = File.ReadAllBytes(heard);
+            float peak = 0;
+            for (int i = System.Text.Encoding.ASCII.GetString(wave).IndexOf("data") + 8; i + 4 <= wave.Length; i += 4)
+            {
+                peak = Math.Max(peak, Math.Abs(BitConverter.ToSingle(wave, i)));
+            }
+            Assert.InRange(peak, 0.8f * 0.705f - 0.04f, 0.8f * 0.705f + 0.04f);
+        }
+
+        IEnumerable<int> Pop(GameHarness h)
+        {
+            foreach (int frame in h.ToMenu()) yield return frame;
+            h.Game1.settings.musicVolume = 0;
+            h.Game1.settings.sfxVolume = 80;
+            foreach (int frame in h.ToRound()) yield return frame;
+            h.Dots.Dots.Clear();
+            h.Ball(5);
+            foreach (int frame in h.Hold(Buttons.X, 30, () => h.Dots.Dots.Clear())) yield return frame;
         }
 
         [Fact]
@@ -346,7 +377,7 @@ namespace Game.Tests
         IEnumerable<int> Backgrounds(GameHarness h)
         {
             BackGroundControl background = h.Game1.BGControl;
-            foreach (int frame in OpenSettings(h)) yield return frame;
+            foreach (int frame in h.ToSettings()) yield return frame;
             h.Game1.settings.selectedMenu = 3;
             foreach (int frame in h.Tap(Buttons.A)) yield return frame;
             Assert.True(h.Game1.settings.isBGControl);
@@ -410,7 +441,7 @@ namespace Game.Tests
 
         IEnumerable<int> SaveGame(GameHarness h)
         {
-            foreach (int frame in OpenSettings(h)) yield return frame;
+            foreach (int frame in h.ToSettings()) yield return frame;
             Assert.True(h.Game1.saveDevicePrompted);
             Assert.True(Global.SaveDevice.IsReady);
             Settings settings = h.Game1.settings;

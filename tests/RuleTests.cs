@@ -138,14 +138,11 @@ namespace Game.Tests
 
         IEnumerable<int> Unreadable(GameHarness h)
         {
-            foreach (int frame in h.ToMenu()) yield return frame;
-            yield return 2;
+            foreach (int frame in h.ToSettings()) yield return frame;
             Assert.True(h.Game1.checkingForFile);
             Assert.Equal(-1, h.Field<int>(h.Game1, "highscore"));
             Assert.Equal(20, h.Game1.settings.sfxVolume);
             Assert.Equal(50, h.Game1.settings.musicVolume);
-            h.Game1.selectedMenu = 3;
-            foreach (int frame in h.Tap(Buttons.A)) yield return frame;
             foreach (int frame in h.Tap(Buttons.B)) yield return frame;
             Assert.False(h.Game1.showSettings);
         }
