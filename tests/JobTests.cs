@@ -430,7 +430,7 @@ namespace Game.Tests
         {
             string folder = GameHarness.NewFolder();
             GameHarness.Run(SaveGame, folder, false);
-            XElement save = XElement.Load(Path.Combine(folder, "plasmamania", "plasmamania_options"));
+            XElement save = XElement.Load(Path.Combine(folder, Global.containerName, Global.fileName_options));
             Assert.Equal("9", save.Element("HighScore").Value);
             Assert.Equal("100", save.Element("soundVolume").Value);
             Assert.Equal("100", save.Element("musicVolume").Value);

@@ -127,7 +127,7 @@ namespace Game.Tests
         public void UnreadableSaveGivesDefaultsAndKeepsTheSettingsInMemory()
         {
             string folder = GameHarness.NewFolder();
-            string file = Path.Combine(folder, "plasmamania", "plasmamania_options");
+            string file = Path.Combine(folder, Global.containerName, Global.fileName_options);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, "not a save");
             GameHarness.Run(Unreadable, folder, false);
