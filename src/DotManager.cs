@@ -21,6 +21,7 @@ namespace Game
         private List<Texture2D> texts;
         private int randval;
         private float momentum;
+        private Random rand = new Random();
 
         private TimeSpan viberateCLock;
 
@@ -60,13 +61,12 @@ namespace Game
             {
                 Rectangle rec = Dots[i].Rec;
                 if (!rec.Intersects(screen))
-                    Dots.RemoveAt(i);
+                    Dots.RemoveAt(i--);
             }
 
             // The dot limit grows by 5 per difficulty level. For example, level 2 allows 20 dots.
             if (Dots.Count < 10 + game.GameLevelDifficulty * 5)
             {
-            Random rand = new Random();
             // The chance of a good ball drops 2.5 points per level: 65% at level 0, 60% at level
             // 2.
             if (rand.Next(0, 100) < 65 - game.GameLevelDifficulty * 2.5)

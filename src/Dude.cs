@@ -46,7 +46,7 @@ namespace Game
         private KeyboardState keyState;
         private GamePadState padState;
 
-        private Random rnd;
+        private Random rnd = new Random();
 
         public int Lives { get; set; }
 
@@ -85,18 +85,15 @@ namespace Game
             // Index 1 is the second of the four loaded textures, texture "2".
             this.DudeTex = this.dudeTexts.ElementAt(1);
 
-            // Subtracting 16 offsets by half of the 32-pixel rectangle built next, so the sprite
-            // starts centred in the background area.
-            this.DudePosition = new Vector2(game.backgroundX / 2 + game.backgroundMarginX - 16, game.backgroundY / 2 + game.backgroundMarginY - 16);
+            // DudePosition is the sprite's centre, as Update reads it, so the sprite starts centred in
+            // the background area and the 32-pixel rectangle built next starts 16 up and left of it.
+            this.DudePosition = new Vector2(game.backgroundX / 2 + game.backgroundMarginX, game.backgroundY / 2 + game.backgroundMarginY);
 
-            dudeRec = new Rectangle((int)DudePosition.X, (int)DudePosition.Y, 32, 32);
+            dudeRec = new Rectangle((int)DudePosition.X - 16, (int)DudePosition.Y - 16, 32, 32);
         }
 
         public void Update(Game1 game, GamePadState newPadState)
         {
-            // A new Random each frame is seeded from the clock, so frames close together in time
-            // can draw the same texture.
-            this.rnd = new Random();
             this.DudeTex = this.dudeTexts.ElementAt(this.rnd.Next(4));
             this.keyState = Keyboard.GetState();
             this.padState = newPadState;

@@ -346,6 +346,8 @@ namespace Game
         }
         void MediaPlayer_MediaStateChanged(object sender, EventArgs e)
         {
+            // A song that ends raises this event, so its Stopped state is recorded here too.
+            currentMediaState = MediaPlayer.State;
         }
         private void playNextSong()
         {
@@ -1054,9 +1056,9 @@ namespace Game
             }
             else
             {
-                // The camera keeps the collector centred. The 16 is half of its 32-pixel sprite.
-                Matrix cameraTransform = Matrix.CreateTranslation(-this.dude.DudePosition.X + GraphicsDevice.Viewport.Width  / 2 - 16,
-                   -this.dude.DudePosition.Y + GraphicsDevice.Viewport.Height / 2 - 16, 0);
+                // The camera keeps the collector, whose centre is DudePosition, centred.
+                Matrix cameraTransform = Matrix.CreateTranslation(-this.dude.DudePosition.X + GraphicsDevice.Viewport.Width  / 2,
+                   -this.dude.DudePosition.Y + GraphicsDevice.Viewport.Height / 2, 0);
 
                 if (this.dude.Lives <= 0)
                 {
@@ -1338,9 +1340,9 @@ namespace Game
             this.dudeLostLife = false;
             inDangerZone = false;
             CurrentBucket = (int)(scoringBuckets[0].percent * totalCurrentBucket);
-            // The collector starts in the middle of the arena: 1000 / 2 + 50 - 16 = 534 across.
-            dude.DudePosition = new Vector2(backgroundX / 2 + backgroundMarginX - 16, backgroundY / 2
-                + backgroundMarginY - dude.DudeTex.Height / 2);
+            // The collector's centre starts in the middle of the arena: 1000 / 2 + 50 = 550 across.
+            dude.DudePosition = new Vector2(backgroundX / 2 + backgroundMarginX, backgroundY / 2
+                + backgroundMarginY);
             // Clearing dots and setting IsGameActive to false starts the five-second countdown in
             // Draw.
             dotManager.Dots.Clear();

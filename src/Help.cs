@@ -99,7 +99,7 @@ namespace Game
                 // Wraps before the word that would overflow; a word wider than the box alone still
                 // stays on its own line. Embedded '\n' characters are not treated as breaks when
                 // measuring.
-                if (font.MeasureString(line + word).Length() > textRec.Width)
+                if (font.MeasureString(line + word).X > textRec.Width)
                 {
                     baseText = baseText + line + '\n';
                     line = string.Empty;
