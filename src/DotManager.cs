@@ -71,8 +71,7 @@ namespace Game
             // 2.
             if (rand.Next(0, 100) < 65 - game.GameLevelDifficulty * 2.5)
             {
-                    int nPos = 0;
-                    nPos = rand.Next(0, 100);
+                    int nPos = rand.Next(0, 100);
                 
                 // Random.Next's upper bound is exclusive, so these draws give 6-8, 3-4 and 1
                 // respectively, and the negative branch gives -9 to -7, -5 to -4 and -2.
@@ -87,8 +86,7 @@ namespace Game
             }
             else
             {
-                    int nNeg = 0;
-                    nNeg = rand.Next(0, 100);
+                    int nNeg = rand.Next(0, 100);
 
                 if ( nNeg <= 15)
                     randval = rand.Next(-9, -6);

@@ -405,8 +405,6 @@ namespace Game
             padState = GamePad.GetState(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One));
             keyState = Keyboard.GetState();
 
-            int i;
-
             // While the guide is open or the pad is disconnected, the game drops to the menu. This
             // only happens once past the title screen, where gameOpen is false.
             if (Guide.IsVisible || !padState.IsConnected) // controller is no connected
@@ -423,10 +421,7 @@ namespace Game
 
             if (trialIsEnded)
             {
-                GamePadState padState1;
-       
-                padState1 = GamePad.GetState(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One));
-                if (padState1.Buttons.A == ButtonState.Pressed)
+                if (GamePad.GetState(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One)).Buttons.A == ButtonState.Pressed)
                {
                     restartGame();
                     showMenu = true;
@@ -457,10 +452,10 @@ namespace Game
                 {
                     // The first pad of the four that shows A pressed becomes logical player one.
                     // All later pad reads go through that mapping.
-                    for (i = 0; i < 4; i++)
+                    for (int i = 0; i < 4; i++)
                     {
-                        GamePadState state1 = GamePad.GetState((PlayerIndex)i);
-                        if (state1.Buttons.A == ButtonState.Pressed)
+                        GamePadState state = GamePad.GetState((PlayerIndex)i);
+                        if (state.Buttons.A == ButtonState.Pressed)
                         {
                             LogicalGamer.SetPlayerIndex(LogicalGamerIndex.One, (PlayerIndex)i);
                             padState = GamePad.GetState(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One));
@@ -811,7 +806,6 @@ namespace Game
 
         void saveGameData()
         {
-                EasyStorage.FileAction fileAction = null;
                 // The high score only increases. It reaches the file only when saveData has been
                 // loaded.
                 if (AllTimeScore > highscore)
@@ -831,16 +825,14 @@ namespace Game
                     Global.SaveDevice.SaveAsync(
                         Global.containerName,
                         Global.fileName_options,
-                        fileAction
-                            ?? (fileAction = delegate(System.IO.Stream stream)
-                            {
-                                // Use regular .NET serialization to store the object graph
-                                // into the file.
-                                System.Xml.Serialization.XmlSerializer ser =
-                                    new System.Xml.Serialization.XmlSerializer(typeof(SaveData));
-                                ser.Serialize(stream, saveData);
-                            }
-                        )
+                        delegate(System.IO.Stream stream)
+                        {
+                            // Use regular .NET serialization to store the object graph
+                            // into the file.
+                            System.Xml.Serialization.XmlSerializer ser =
+                                new System.Xml.Serialization.XmlSerializer(typeof(SaveData));
+                            ser.Serialize(stream, saveData);
+                        }
                     );
                 }
 
@@ -866,7 +858,6 @@ namespace Game
         }
         void readSavedData()
         {
-            EasyStorage.FileAction fileAction = null;
             // checkingForFile is set before the load, so the menu calls this at most once, even if
             // no file is found.
             if (!checkingForFile && Global.SaveDevice.IsReady)
@@ -878,7 +869,7 @@ namespace Game
                     Global.SaveDevice.Load(
                     Global.containerName,
                     Global.fileName_options,
-                    fileAction = delegate(System.IO.Stream stream)
+                    delegate(System.IO.Stream stream)
                     {
                         System.Xml.Serialization.XmlSerializer ser =
                                     new System.Xml.Serialization.XmlSerializer(typeof(SaveData));
@@ -960,9 +951,7 @@ namespace Game
                 {
                     startClock = gameTime.TotalGameTime;
                 }
-                var currentClock = gameTime.TotalGameTime;
-                var span = currentClock.Subtract(startClock);
-                int seconds = span.Seconds;
+                int seconds = gameTime.TotalGameTime.Subtract(startClock).Seconds;
 
 
                 // The credits image shows for the first four seconds, then the title. startClock
@@ -1104,12 +1093,10 @@ namespace Game
                         {
                             startClock = gameTime.TotalGameTime;
                         }
-                        var currentClock = gameTime.TotalGameTime;
-                        var span = currentClock.Subtract(startClock);
-                        int seconds = span.Seconds;
+                        int seconds = gameTime.TotalGameTime.Subtract(startClock).Seconds;
                       
                         
-                        // span.Seconds is only the seconds part of the span. The countdown shows 5
+                        // Seconds is only the seconds part of the span. The countdown shows 5
                         // down to 0, and play starts once more than five seconds have passed.
                         if (seconds > 5)
                         {
