@@ -710,7 +710,7 @@ namespace Game
 
                     //-------Check level bar--------
 
-                    barProgress = ((float)this.CurrentBucket - scoringBuckets[0].percent * totalCurrentBucket) / totalCurrentBucket *100f;
+                    barProgress = (this.CurrentBucket - scoringBuckets[0].percent * totalCurrentBucket) / totalCurrentBucket *100f;
                     if(barProgress > 100)
                     {
                         barProgress = 100;
@@ -720,7 +720,7 @@ namespace Game
                         barProgress = 0;
                     }
                     // Banked level progress as a percent of 300. LevelBucket 150 gives 50.
-                    levelProgress = (float)LevelBucket / (float)totalLevelBucket * 100f;
+                    levelProgress = (float)LevelBucket / totalLevelBucket * 100f;
                     // Banked plus unbanked progress reaching 100 completes the level, so the
                     // current run is banked here too.
                     if (this.levelProgress + barProgress >= 100)
@@ -759,7 +759,7 @@ namespace Game
                         inDangerZone = true;
                         // The bar shows red during the back half of every 500 ms, which makes it
                         // flash.
-                        if ((int)gameTime.TotalGameTime.Milliseconds % 500 > 250)
+                        if (gameTime.TotalGameTime.Milliseconds % 500 > 250)
                         {
                             levelBarColor = Color.Red;
                         }
@@ -1245,7 +1245,7 @@ namespace Game
                 {
                     
                         // The tip is visible for 400 ms of every 500 ms, so it blinks.
-                        if ((int)gameTime.TotalGameTime.Milliseconds % 500 > 100)
+                        if (gameTime.TotalGameTime.Milliseconds % 500 > 100)
                     {
                         spriteBatch.DrawString(font, helpText, new Vector2(graphics.GraphicsDevice.Viewport.Width / 2
                             - font.MeasureString(helpText).X / 2 +60, graphics.GraphicsDevice.Viewport.Height * .80f), BGControl.RGBOn ? BGControl.complement : Color.DarkOrange);
@@ -1285,10 +1285,10 @@ namespace Game
                 // texture stays covered.
                 width = (int)(currBar.Width - currBar.Width * (barProgress / 100d));
 
-                spriteBatch.Draw(currBar, new Rectangle(x + (int)(currBar.Width - width), y, width, height),
+                spriteBatch.Draw(currBar, new Rectangle(x + currBar.Width - width, y, width, height),
                new Rectangle(0, 45, currBar.Width, 44), Color.White * .75f);
 
-                spriteBatch.Draw(currBar, new Rectangle(x, y, (int)(currBar.Width), height),
+                spriteBatch.Draw(currBar, new Rectangle(x, y, currBar.Width, height),
                     new Rectangle(0, 0, currBar.Width, 44), Color.White);
             }
         }
