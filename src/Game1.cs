@@ -217,7 +217,7 @@ namespace Game
 
             dotManager = new DotManager(this);
 
-            // 300 is the full bar for both the round and the level, so the percents above convert
+            // 300 is the full bar for both the round and the level, so the percents below convert
             // to 30, 90, 90 and 90 points.
             totalLevelBucket = 300;
 
