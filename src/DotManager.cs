@@ -23,7 +23,7 @@ namespace Game
         private float momentum;
         private Random rand = new Random();
 
-        private TimeSpan viberateCLock;
+        private TimeSpan vibrateClock;
 
         public List<Dot> Dots { get; set; }
 
@@ -34,7 +34,7 @@ namespace Game
 
         public DotManager(Game1 game)
         {
-            viberateCLock = TimeSpan.Zero;
+            vibrateClock = TimeSpan.Zero;
             // The live area is the background plus its margins on both sides; dots that leave it
             // are removed.
             screen = new Rectangle(0, 0, game.backgroundMarginX * 2 + game.backgroundX,
@@ -44,15 +44,15 @@ namespace Game
 
         public void Update(GameTime gameTime, Rectangle moveTowardsRec, Game1 game)
         {
-            if (viberateCLock != TimeSpan.Zero)
+            if (vibrateClock != TimeSpan.Zero)
             {
                 // Only the Milliseconds part of the elapsed span is read, so this check assumes it
                 // runs well within a second of the rumble starting.
-                int time = (gameTime.TotalGameTime.Subtract(viberateCLock)).Milliseconds;
+                int time = (gameTime.TotalGameTime.Subtract(vibrateClock)).Milliseconds;
                 if (time >= 200)
                 {
                     GamePad.SetVibration(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One), 0,0);
-                    viberateCLock = TimeSpan.Zero;
+                    vibrateClock = TimeSpan.Zero;
                 }
             }
 
@@ -101,15 +101,15 @@ namespace Game
            
             // The dot size grows 3 pixels per unit of value. For example, a value of -5 gives 47,
             // and the centre is offset by half of that.
-            int xval = 32 + (Math.Abs(randval)*3);
-            Vector2 rotateCentre = new Vector2(position.X + xval / 2, position.Y + xval / 2);
+            int size = 32 + (Math.Abs(randval)*3);
+            Vector2 startPos = new Vector2(position.X + size / 2, position.Y + size / 2);
             
-            Dot temp = new Dot(rotateCentre, randval, content, texts );
+            Dot dot = new Dot(startPos, randval, content, texts );
 
                 // The 0.01 offset keeps both components non-zero, so the ratios below never divide
                 // by zero.
-                float xMove = moveTowardsRec.Center.X - temp.Rec.Center.X + 0.01f;
-                float yMove = moveTowardsRec.Center.Y - temp.Rec.Center.Y + 0.01f;
+                float xMove = moveTowardsRec.Center.X - dot.Rec.Center.X + 0.01f;
+                float yMove = moveTowardsRec.Center.Y - dot.Rec.Center.Y + 0.01f;
 
               // Balls within 2 of the difficulty level move at 3, smaller ones at 2.5 and larger
               // ones at 2.
@@ -131,16 +131,16 @@ namespace Game
               // so the dot heads straight at the target.
               if (Math.Abs(xMove) > Math.Abs(yMove))
                 {
-                    temp.XMomentum = momentum * Math.Sign(xMove);
-                    temp.YMomentum = momentum * ((Math.Abs(yMove) / Math.Abs(xMove))) * Math.Sign(yMove);
+                    dot.XMomentum = momentum * Math.Sign(xMove);
+                    dot.YMomentum = momentum * ((Math.Abs(yMove) / Math.Abs(xMove))) * Math.Sign(yMove);
                 }
                 else
                 {
-                    temp.XMomentum = momentum * ((Math.Abs(xMove) / Math.Abs(yMove))) * Math.Sign(xMove);
-                    temp.YMomentum = momentum * Math.Sign(yMove);
+                    dot.XMomentum = momentum * ((Math.Abs(xMove) / Math.Abs(yMove))) * Math.Sign(xMove);
+                    dot.YMomentum = momentum * Math.Sign(yMove);
                 }
 
-            Dots.Add(temp);
+            Dots.Add(dot);
             }
 
             Dots.ForEach(dot => dot.Update(gameTime));
@@ -178,7 +178,7 @@ namespace Game
                         if (game.settings.RumbleOn)
                         {
                             // The time is stored so that Update can stop the rumble after 200 ms.
-                            viberateCLock = gameTime.TotalGameTime;
+                            vibrateClock = gameTime.TotalGameTime;
                             GamePad.SetVibration(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One), 1, 1);
                         }
                         pop.Play(effectVolume,-1.0f, 0.0f);

@@ -12,9 +12,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// One test for each job of the game, played through Game1 with the stand-in controller.
+    /// One test for each feature of the game, played through Game1 with the stand-in controller.
     /// </summary>
-    public class JobTests
+    public class FeatureTests
     {
         static readonly Rectangle Centre = new Rectangle(300, 200, 200, 200);
 
