@@ -55,9 +55,8 @@ namespace Game
 
         public void Update(GameTime time)
         {
-            // Milliseconds runs 0 to 999, so the index cycles 0 to 3 and the list needs at least
-            // four textures.
-            DotTex = texts.ElementAt(time.TotalGameTime.Milliseconds % 4);//this makes the dot go blink blink blink etc
+            // Milliseconds runs 0 to 999, so the index cycles through every texture of the list.
+            DotTex = texts.ElementAt(time.TotalGameTime.Milliseconds % texts.Count);//this makes the dot go blink blink blink etc
             DotPosition += new Vector2(XMomentum, 0);
             DotPosition += new Vector2(0, YMomentum);
         }

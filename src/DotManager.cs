@@ -97,7 +97,7 @@ namespace Game
                 else if (nNeg > 50)
                     randval = rand.Next(-2, -1); 
             }
-            Vector2 position = game.positions[rand.Next(0,8)];
+            Vector2 position = game.positions[rand.Next(0, game.positions.Count)];
            
             // The dot size grows 3 pixels per unit of value. For example, a value of -5 gives 47,
             // and the centre is offset by half of that.

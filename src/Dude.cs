@@ -94,7 +94,7 @@ namespace Game
 
         public void Update(Game1 game, GamePadState newPadState)
         {
-            this.DudeTex = this.dudeTexts.ElementAt(this.rnd.Next(4));
+            this.DudeTex = this.dudeTexts.ElementAt(this.rnd.Next(this.dudeTexts.Count));
             this.keyState = Keyboard.GetState();
             this.padState = newPadState;
             if (keyState.IsKeyDown(Keys.Up) || padState.IsButtonDown(Buttons.DPadUp) || padState.IsButtonDown(Buttons.LeftThumbstickUp))
