@@ -927,15 +927,15 @@ namespace Game
                 
 
                 float startX = graphics.GraphicsDevice.Viewport.Width / 2;
-                String helpText = "Trial Is Over";
+                String text = "Trial Is Over";
 
-                spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                    graphics.GraphicsDevice.Viewport.Height * .10f), selectedMenu == 1 ? Color.Blue : Color.White);
-                helpText = "Y: Buy";
-                spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                text = "Y: Buy";
+                spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                   graphics.GraphicsDevice.Viewport.Height * .28f), selectedMenu == 1 ? Color.Blue : Color.White);
-                helpText = "A: Continue";
-                spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                text = "A: Continue";
+                spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                     graphics.GraphicsDevice.Viewport.Height * .46f), selectedMenu == 1 ? Color.Blue : Color.White);
                 spriteBatch.End();
             }
@@ -963,8 +963,8 @@ namespace Game
                 else
                 {
                     spriteBatch.Draw(titleTex, new Rectangle(0, 0, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height), Color.White);
-                    String helpText = "Press A";
-                    spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                    String text = "Press A";
+                    spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                      graphics.GraphicsDevice.Viewport.Height * .60f), Color.DarkGreen);
                 }
 
@@ -1005,29 +1005,29 @@ namespace Game
                             menuTitle.Width / 2, menuTitle.Height / 2);
                     spriteBatch.Draw(menuTitle, titleRec, Color.White);
 
-                    String helpText;
+                    String text;
                     if (isStartGame)
                     {
-                        helpText = "Start Game";
+                        text = "Start Game";
                     }
                     else
                     {
-                        helpText = "Resume Game";
+                        text = "Resume Game";
                     }
-                    spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                    spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                         graphics.GraphicsDevice.Viewport.Height * .20f), selectedMenu == 1 ? Color.Blue : Color.White);
 
-                    helpText = "Exit";
-                    spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                    text = "Exit";
+                    spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                              graphics.GraphicsDevice.Viewport.Height * .38f), selectedMenu == 2 ? Color.Blue : Color.White);
-                    helpText = "Settings";
-                    spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                    text = "Settings";
+                    spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                              graphics.GraphicsDevice.Viewport.Height * .56f), selectedMenu == 3 ? Color.Blue : Color.White);
 
                     if (Guide.IsTrialMode)
                     {
-                        helpText = isPurchaseError ? "Purchase Error" : "Buy Now";
-                        spriteBatch.DrawString(largeFont, helpText, new Vector2(startX - largeFont.MeasureString(helpText).X / 2,
+                        text = isPurchaseError ? "Purchase Error" : "Buy Now";
+                        spriteBatch.DrawString(largeFont, text, new Vector2(startX - largeFont.MeasureString(text).X / 2,
                             graphics.GraphicsDevice.Viewport.Height * .74f), selectedMenu == 4 ? Color.Blue : Color.White);
 
                     }
